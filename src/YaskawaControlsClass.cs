@@ -294,8 +294,7 @@ namespace DorreNo
         [AutoComplete()]
         public bool xWriteMotionInvertDirection(int vii_AxisNumber, bool vib_InvertDirection)
         {
-            // The direction argument is ignored; this always clears the invert bit.
-            return xWriteTrigger(xBaseGetControllerAxisNumber(vii_AxisNumber), (int)eeWriteBitsOffset.vib_InvertDirection, false);
+            return xWriteTrigger(xBaseGetControllerAxisNumber(vii_AxisNumber), (int)eeWriteBitsOffset.vib_InvertDirection, vib_InvertDirection);
         }
 
 
@@ -318,9 +317,7 @@ namespace DorreNo
         [AutoComplete()]
         public bool xWriteMotionMaxError(int vii_AxisNumber, int vii_MaxError)
         {
-            // Writes nothing and returns the result of the last operation that set
-            // vgb_ReturnBoolean.
-            return vgb_ReturnBoolean;
+            return xModbusSetInteger(vii_MaxError, vgci_InitialOffset + xBaseGetControllerAxisNumber(vii_AxisNumber) * vgci_OffsetPerAxis + (int)eeWriteRegisterOffset.vii_MaxError);
         }
 
         [AutoComplete()]
@@ -444,8 +441,7 @@ namespace DorreNo
         [AutoComplete()]
         public bool xWriteMotionTriggerMultiJog(string vis_AxisToTrigger, bool vib_Run)
         {
-            // This multi-axis jog raises the absolute move bit, not the jog bit.
-            return xWriteTriggerMulti(vis_AxisToTrigger, (int)eeWriteBitsOffset.vib_TriggerMoveAbsolute, vib_Run);
+            return xWriteTriggerMulti(vis_AxisToTrigger, (int)eeWriteBitsOffset.vib_TriggerJog, vib_Run);
         }
 
         [AutoComplete()]
@@ -702,9 +698,9 @@ namespace DorreNo
                     xi_LastLine = 10;
                     int xi_ReadStatus = xReadMotionStatus(vii_AxisNumber);
                     xi_LastLine = 11;
-                    // A negative status means the read failed, so it is skipped rather than
-                    // treated as all bits set.
-                    if (xi_ReadStatus >= 0) //status can be -1 or larger in this configuration
+                    // -1 means the read failed, so it is skipped rather than treated as all bits
+                    // set; any other status counts, also one that reads negative with bit 15 up.
+                    if (xi_ReadStatus != -1)
                     {
                         xib_MethodReturn = (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_DirectionBitWriteComplete))) > 0;
                         //also watch for the error bit to end the loop
