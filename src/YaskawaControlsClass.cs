@@ -466,8 +466,9 @@ namespace DorreNo
             {
                 System.Threading.Thread.Sleep(10);
                 // Moving is status bit 1, so the mask is 2. A failed status read returns -1, which
-                // has every bit set and so counts as moving.
-                xlb_MotionComplete = (xReadMotionStatus(vii_AxisNumber) & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
+                // has every bit set, so it is not counted as moving.
+                int xi_ReadStatus = xReadMotionStatus(vii_AxisNumber);
+                xlb_MotionComplete = (xi_ReadStatus != -1) && (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
             }
 
             //turn it off
@@ -504,7 +505,8 @@ namespace DorreNo
             for (; !xlb_MotionComplete && (xldt_TimeoutTime.CompareTo(System.DateTime.Now) > 0); )
             {
                 System.Threading.Thread.Sleep(10);
-                xlb_MotionComplete = (xReadMotionStatus(vii_AxisNumber) & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
+                int xi_ReadStatus = xReadMotionStatus(vii_AxisNumber);
+                xlb_MotionComplete = (xi_ReadStatus != -1) && (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
             }
 
             //turn it off
@@ -886,13 +888,15 @@ namespace DorreNo
                     i_LineNumber = 5;
                     try
                     {
-                        // A failed read is recorded and the method goes on with the buffer as it
-                        // was, zero-filled or whatever the call left in it.
+                        // A failed read is recorded and returns -1, as no data does, rather than
+                        // the untouched zero-filled buffer.
                         vguser_Modbus.ReadInputRegister(vgi_WriteId, Convert.ToUInt16(vii_IntegerRegisterOffset), (ushort)vii_NumberOfWords, ref vab_Data, (byte)1);
                     }
-                    catch (Exception)
+                    catch (Exception xle_Error)
                     {
+                        xs_LocalError = xle_Error.Message;
                         xBaseShowMessage(xs_LocalError, "xModbusReadInteger - vguser_Modbus.ReadInputRegister1");
+                        return -1;
                     }
 
                     i_LineNumber = 6;
@@ -966,6 +970,7 @@ namespace DorreNo
                 catch (Exception xle_Error)
                 {
                     xBaseShowMessage(xle_Error.Message, "xModbusReadInteger - vguser_Modbus.ReadInputRegister");
+                    return -1;
                 }
 
                 //code below means the array is reverse representation!
@@ -1023,8 +1028,9 @@ namespace DorreNo
         public bool xModbusReadBool(int vii_IntegerRegisterOffset, int vii_WhichBit)
         {
             // vii_WhichBit is used directly as the mask, so callers pass a bit value such as 4,
-            // not a bit number.
-            return (xModbusReadInteger(vii_IntegerRegisterOffset, 1) & vii_WhichBit) > 0;
+            // not a bit number. A failed read (-1) tests false, not as every bit set.
+            int xi_ReadValue = xModbusReadInteger(vii_IntegerRegisterOffset, 1);
+            return (xi_ReadValue != -1) && (xi_ReadValue & vii_WhichBit) > 0;
         }
         #endregion
 
