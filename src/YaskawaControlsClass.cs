@@ -10,10 +10,6 @@ namespace DorreNo
     {
 
 
-        /// <summary>
-        /// Also used as the bit offset for running the path queue; it equals vib_TriggerPathQueue
-        /// (11).
-        /// </summary>
         public const int vpci_MaxAxes = 11;
 
         //these arrays are to track the current axis state (the last command we sent, and related flags)
@@ -270,14 +266,13 @@ namespace DorreNo
          [AutoComplete()]
         public bool xRunPathQueue(int vii_axisSetNumber, bool vii_Trigger)
         {
-            // vpci_MaxAxes (11) is used as the bit offset here; it equals vib_TriggerPathQueue.
-            return xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), vpci_MaxAxes, vii_Trigger);
+            return xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), (int)eeWriteBitsOffset.vib_TriggerPathQueue, vii_Trigger);
         }
 
         [AutoComplete()]
         public bool xRunPathQueue(int vii_axisSetNumber)
         {
-            return xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), vpci_MaxAxes, (int)eeTriggerFunctionality.cycle);
+            return xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), (int)eeWriteBitsOffset.vib_TriggerPathQueue, (int)eeTriggerFunctionality.cycle);
         }
         #endregion
 
