@@ -544,8 +544,7 @@ namespace DorreNo
 
         private bool xWriteTriggerMulti(string vis_AxisToTrigger, int vii_Offset, bool vib_TriggerState)
         {
-            int xi_TriggerState = (vib_TriggerState == true) ? 1 : 0;
-            return xWriteTriggerMulti(vis_AxisToTrigger, vii_Offset, xi_TriggerState);
+            return xWriteTriggerMulti(vis_AxisToTrigger, vii_Offset, vib_TriggerState ? (int)eeTriggerFunctionality.on : (int)eeTriggerFunctionality.off);
         }
 
         private bool xWriteTriggerMulti(string vis_AxisToTrigger, int vii_Offset, int vii_TriggerFunctionality)
@@ -575,8 +574,7 @@ namespace DorreNo
 
         private bool xWriteTrigger(int vii_AxisNumber, int vii_Offset, bool vib_TriggerState)
         {
-            int xi_TriggerState = (vib_TriggerState == true) ? 1 : 0;
-            return xWriteTrigger(vii_AxisNumber, vii_Offset, xi_TriggerState);
+            return xWriteTrigger(vii_AxisNumber, vii_Offset, vib_TriggerState ? (int)eeTriggerFunctionality.on : (int)eeTriggerFunctionality.off);
         }
         /// <summary>
         /// This Method will write the axis's Trigger bit, either 
@@ -611,8 +609,7 @@ namespace DorreNo
             // vgci_DelayTime.
             if (vii_TriggerFunctionality == (int)eeTriggerFunctionality.cycle) //if it is cycling, add it to the array of turn off axises
             {
-                TurnOffOutput xstruct_TurnOff = new TurnOffOutput(System.DateTime.Now, vii_AxisNumber, vii_Offset);
-                vgastruct_ToBeDisabled.Add(xstruct_TurnOff);
+                vgastruct_ToBeDisabled.Add(new TurnOffOutput(System.DateTime.Now, vii_AxisNumber, vii_Offset));
             }
 
 
@@ -885,7 +882,7 @@ namespace DorreNo
                     {
                         // A failed read is recorded and returns -1, as no data does, rather than
                         // the untouched zero-filled buffer.
-                        vguser_Modbus.ReadInputRegister(vgi_WriteId, Convert.ToUInt16(vii_IntegerRegisterOffset), (ushort)vii_NumberOfWords, ref vab_Data, (byte)1);
+                        vguser_Modbus.ReadInputRegister(vgi_WriteId, Convert.ToUInt16(vii_IntegerRegisterOffset), (ushort)vii_NumberOfWords, ref vab_Data, 1);
                     }
                     catch (Exception xle_Error)
                     {
@@ -960,7 +957,7 @@ namespace DorreNo
                 Byte[] vab_Data = new Byte[4];
                 try
                 {
-                    vguser_Modbus.ReadInputRegister(vgi_WriteId, Convert.ToUInt16(vii_IntegerRegisterOffset), Convert.ToUInt16(2), ref vab_Data, (byte)1);
+                    vguser_Modbus.ReadInputRegister(vgi_WriteId, Convert.ToUInt16(vii_IntegerRegisterOffset), 2, ref vab_Data, 1);
                 }
                 catch (Exception xle_Error)
                 {
