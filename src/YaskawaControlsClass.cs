@@ -238,11 +238,11 @@ namespace DorreNo
             // trigger makes the controller take the segment from these registers.
             xModbusSetReal(vif_xPos, vgci_InitialOffset + xBaseGetControllerAxisSetNumber(vii_axisSetNumber) * vgci_OffsetPerAxis + (int)eeWriteRegisterOffset.vif_PathSegmentVar1);
             xModbusSetReal(vif_yPos, vgci_InitialOffset + xBaseGetControllerAxisSetNumber(vii_axisSetNumber) * vgci_OffsetPerAxis + (int)eeWriteRegisterOffset.vif_PathSegmentVar2);
-            bool xlb_SendMacros = xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), (int)eeWriteBitsOffset.vib_AddPathLine, (int)eeTriggerFunctionality.cycle);
+            bool xlb_Triggered = xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), (int)eeWriteBitsOffset.vib_AddPathLine, (int)eeTriggerFunctionality.cycle);
             // Extra pause after the trigger so segments added back to back are not raised while
             // the previous add bit is still being handled.
             System.Threading.Thread.Sleep(30);
-            return xlb_SendMacros;
+            return xlb_Triggered;
         }
 
         [AutoComplete()]
@@ -253,9 +253,9 @@ namespace DorreNo
             xModbusSetReal(vif_Radius, vgci_InitialOffset + xBaseGetControllerAxisSetNumber(vii_axisSetNumber) * vgci_OffsetPerAxis + (int)eeWriteRegisterOffset.vif_PathSegmentVar1);
             xModbusSetReal(vif_StartAngle, vgci_InitialOffset + xBaseGetControllerAxisSetNumber(vii_axisSetNumber) * vgci_OffsetPerAxis + (int)eeWriteRegisterOffset.vif_PathSegmentVar2);
             xModbusSetReal(vif_TraverseAngle, vgci_InitialOffset + xBaseGetControllerAxisSetNumber(vii_axisSetNumber) * vgci_OffsetPerAxis + (int)eeWriteRegisterOffset.vif_PathSegmentVar3);
-            bool xlb_SendMacros = xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), (int)eeWriteBitsOffset.vib_AddPathArc, (int)eeTriggerFunctionality.cycle);
+            bool xlb_Triggered = xWriteTrigger(xBaseGetControllerAxisSetNumber(vii_axisSetNumber), (int)eeWriteBitsOffset.vib_AddPathArc, (int)eeTriggerFunctionality.cycle);
             System.Threading.Thread.Sleep(30);
-            return xlb_SendMacros;
+            return xlb_Triggered;
         }
 
         public bool xWriteMotionTriggerBuildQueue(int vii_AxisSetNumber)
@@ -453,23 +453,23 @@ namespace DorreNo
             xWriteTrigger(xBaseGetControllerAxisNumber(vii_AxisNumber), (int)eeWriteBitsOffset.vib_TriggerMoveAbsolute, (int)eeTriggerFunctionality.on);
             //and we wait till it is in motion
 
-            bool xlb_MotionComplete = false;
+            bool xlb_InMotion = false;
             // Waits up to 200 ms, polling every 10 ms, for the moving status bit; the result is
             // true only if motion was seen before the timeout.
             System.DateTime xldt_TimeoutTime = (System.DateTime.Now).AddMilliseconds(200);
-            for (; !xlb_MotionComplete && (xldt_TimeoutTime.CompareTo(System.DateTime.Now) > 0); )
+            for (; !xlb_InMotion && (xldt_TimeoutTime.CompareTo(System.DateTime.Now) > 0); )
             {
                 System.Threading.Thread.Sleep(10);
                 // Moving is status bit 1, so the mask is 2. A failed status read returns -1, which
                 // has every bit set, so it is not counted as moving.
                 int xi_ReadStatus = xReadMotionStatus(vii_AxisNumber);
-                xlb_MotionComplete = (xi_ReadStatus != -1) && (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
+                xlb_InMotion = (xi_ReadStatus != -1) && (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
             }
 
             //turn it off
             xWriteTrigger(xBaseGetControllerAxisNumber(vii_AxisNumber), (int)eeWriteBitsOffset.vib_TriggerMoveAbsolute, (int)eeTriggerFunctionality.off);
 
-            return xlb_MotionComplete;
+            return xlb_InMotion;
         }
 
 
@@ -495,19 +495,19 @@ namespace DorreNo
             xWriteTrigger(xBaseGetControllerAxisNumber(vii_AxisNumber), (int)eeWriteBitsOffset.vib_TriggerMoveRelative, (int)eeTriggerFunctionality.on);
             
             //and we wait till it is in motion
-            bool xlb_MotionComplete = false;
+            bool xlb_InMotion = false;
             System.DateTime xldt_TimeoutTime = (System.DateTime.Now).AddMilliseconds(200);
-            for (; !xlb_MotionComplete && (xldt_TimeoutTime.CompareTo(System.DateTime.Now) > 0); )
+            for (; !xlb_InMotion && (xldt_TimeoutTime.CompareTo(System.DateTime.Now) > 0); )
             {
                 System.Threading.Thread.Sleep(10);
                 int xi_ReadStatus = xReadMotionStatus(vii_AxisNumber);
-                xlb_MotionComplete = (xi_ReadStatus != -1) && (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
+                xlb_InMotion = (xi_ReadStatus != -1) && (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_Moving))) > 0;
             }
 
             //turn it off
             xWriteTrigger(xBaseGetControllerAxisNumber(vii_AxisNumber), (int)eeWriteBitsOffset.vib_TriggerMoveRelative, (int)eeTriggerFunctionality.off);
 
-            return xlb_MotionComplete;
+            return xlb_InMotion;
 
 
         }
@@ -683,9 +683,9 @@ namespace DorreNo
                 // Waits up to 15 s for the write complete bit (11) or the write error bit (12); an
                 // error or a timeout returns false.
                 System.DateTime xldt_TimeoutTime = (System.DateTime.Now).AddMilliseconds(15000);
-                bool xlb_MotionComplete = false;
+                bool xlb_WriteError = false;
                 xi_LastLine = 8;
-                for (; !xib_MethodReturn && (!xlb_MotionComplete && (xldt_TimeoutTime.CompareTo(System.DateTime.Now) > 0)); )
+                for (; !xib_MethodReturn && (!xlb_WriteError && (xldt_TimeoutTime.CompareTo(System.DateTime.Now) > 0)); )
                 {
                     xi_LastLine = 9;
                     System.Threading.Thread.Sleep(10);
@@ -699,7 +699,7 @@ namespace DorreNo
                         xib_MethodReturn = (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_DirectionBitWriteComplete))) > 0;
                         //also watch for the error bit to end the loop
                         xi_LastLine = 12;
-                        xlb_MotionComplete = (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_DirectionBitWriteError))) > 0;
+                        xlb_WriteError = (xi_ReadStatus & ((int)System.Math.Pow(2, (int)eeReadMotionStatusFeedback.vob_DirectionBitWriteError))) > 0;
                         xi_LastLine = 13;
                     }
                 }
