@@ -5,7 +5,7 @@ using Xunit;
 namespace DorreNo.Tests
 {
     /// <summary>
-    /// The jobs of YaskawaControlsClass against the controller's stand-in, whose input registers
+    /// What YaskawaControlsClass does, against the controller's stand-in, whose input registers
     /// read back what was written to its holding registers, so an axis's status word is its control
     /// word. Axes 3, 4, 6, 7, 9 and 10 own the blocks at 64, 128, 192, 256, 320 and 384.
     /// </summary>
